@@ -73,16 +73,16 @@ namespace Intel.DCA.PhatAnalyzer
                             where timestamp <> 0;";
 
 
-            DBQueryEngine var_db = null;
+            DBQueryEngine db = null;
 
             try
             {
-                var_db = new DBQueryEngine();
-                var_db.InitDBConnection(options.IdcDatabaseFilename, options.Logger);
+                db = new DBQueryEngine();
+                db.InitDBConnection(options.IdcDatabaseFilename, options.Logger);
 
                 // Get the header and use it as the prefix
                 string Prefix;
-                var_db.GetV8RowHeader(options.SystemGuid, out Prefix, '\u0001');
+                db.GetV8RowHeader(options.SystemGuid, out Prefix, '\u0001');
 
                 // Without a header no file is written at all, rather than writing rows that cannot
                 // be tied to a system.
@@ -99,7 +99,7 @@ namespace Intel.DCA.PhatAnalyzer
                 // directory.
                 m_config.FilenamePrefix = "V8_1_PHAT";
                 m_config.Query = query;
-                var_db.LogQueryResults(m_config);
+                db.LogQueryResults(m_config);
             }
             catch (System.Exception ex)
             {
@@ -108,9 +108,9 @@ namespace Intel.DCA.PhatAnalyzer
             }
             finally
             {
-                // var_db stays null if the constructor throws, hence the check before disposing.
-                if (var_db != null)
-                    var_db.Dispose();
+                // db stays null if the constructor throws, hence the check before disposing.
+                if (db != null)
+                    db.Dispose();
             }
         }
     }
