@@ -92,14 +92,14 @@ namespace Intel.DCA.PhatAnalyzer
                     return;
                 }
 
-                LogQueryResultsConfig m_config = new LogQueryResultsConfig();
-                m_config.Prefix = Prefix;
-                m_config.DirectoryPath = options.CollectorDataLocation;
+                LogQueryResultsConfig config = new LogQueryResultsConfig();
+                config.Prefix = Prefix;
+                config.DirectoryPath = options.CollectorDataLocation;
                 // The data file name starts with this prefix, and it goes to the collector data
                 // directory.
-                m_config.FilenamePrefix = "V8_1_PHAT";
-                m_config.Query = query;
-                db.LogQueryResults(m_config);
+                config.FilenamePrefix = "V8_1_PHAT";
+                config.Query = query;
+                db.LogQueryResults(config);
             }
             catch (System.Exception ex)
             {
